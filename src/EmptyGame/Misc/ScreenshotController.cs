@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace EmptyGame.Misc
+{
+    public class ScreenshotController : MonoBehaviour {
+    }
+}
