@@ -185,7 +185,7 @@ public class Missile : MonoBehaviour
         Destroy(0f,true);
     }
 
-    public void Destroy(float delay, bool explosion, int addpoints = 0)
+    public void Destroy(float delay = 0, bool explosion = false, int addpoints = 0)
     {
         if (dead||deadprocess)
         {

@@ -85,7 +85,7 @@ public class SoundManager : MonoBehaviour
         SoundManager.PlaySoundFX(_name, 1);
     }
 
-    public static void PlaySoundFX (string _name, float _volume)
+    public static void PlaySoundFX (string _name, float _volume = 1)
     {
         if (totalMute || mute)
             return;
@@ -149,7 +149,7 @@ public class SoundManager : MonoBehaviour
         gameplayMusic.DOFade(0.5f, 1f);
     }
 
-    public static void StopGamePlayMusic (float _lerp)
+    public static void StopGamePlayMusic (float _lerp = 1)
     {
         gameplayMusic.DOKill();
         gameplayMusic.DOFade(0, _lerp).OnComplete(delegate () { gameplayMusic.Stop(); });

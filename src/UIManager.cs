@@ -192,7 +192,7 @@ using DG.Tweening.Core;
         private void OnAddPoints(EventsManager.AddPointType addPointType, int points, Vector3 position)
         {
             // Challenge modes add no score and trigger no score unlocks.
-            if (GameManager.gamePlay != GameManager.GamePlay.Normal) return;
+            if (GameManager.gamePlay != GameManager.GamePlay.Base) return;
             score += points;
             ingame_Score.text = score.ToString();
 
@@ -204,7 +204,7 @@ using DG.Tweening.Core;
             ingame_Score.color = ingame_ScoreColorFever;
             feverModCount++;
             // The fever count rises in every mode, but unlocks are checked only in Normal play.
-            if (GameManager.gamePlay == GameManager.GamePlay.Normal)
+            if (GameManager.gamePlay == GameManager.GamePlay.Base)
                 Features.CheckUnlockFeature(feverModCount, Features.FeatureType.Fever);
             menu_Animator.SetBool("ActiveFeverMod", true);
         }
@@ -227,7 +227,7 @@ using DG.Tweening.Core;
         {
             menu_Animator.SetBool("ShowChallenges", false);
             menu_Animator.SetTrigger("StartGame");
-            if (GameManager.gamePlay != GameManager.GamePlay.Normal)
+            if (GameManager.gamePlay != GameManager.GamePlay.Base)
             {
                 foreach (Image i in challengeSuccessIcon)
                 {
@@ -323,7 +323,7 @@ using DG.Tweening.Core;
         {
             menu_Animator.SetTrigger("ShowGameOver");
 
-            if (GameManager.gamePlay == GameManager.GamePlay.Normal)
+            if (GameManager.gamePlay == GameManager.GamePlay.Base)
             {
                 panel_gameoverBase.SetActive(true);
                 panel_gameoverChallenge.SetActive(false);

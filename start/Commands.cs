@@ -1,0 +1,124 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The start: builds the scenes on the engine stand-in, loads scene 0 as the device would, then
+/// runs frames and reads typed commands, one a line.
+/// </summary>
+public static class Commands
+{
+    public static void Main()
+    {
+        Boot();
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            Console.WriteLine("> " + line);
+            if (!Execute(line, Console.Out))
+                break;
+        }
+    }
+
+    /// <summary>Registers the scenes, loads the preload scene and runs the first second.</summary>
+    public static void Boot()
+    {
+        Scenes.Register();
+        Host.LoadScene(0);
+        Host.Run(1);
+    }
+
+    /// <summary>Runs one command; false once the player quits.</summary>
+    public static bool Execute(string line, TextWriter output)
+    {
+        string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
+            return true;
+
+        string rest = string.Join(" ", words.Skip(1));
+        switch (words[0])
+        {
+            case "quit":
+                return false;
+            case "wait":
+                Host.Run(Number(words, 1));
+                break;
+            case "touch":
+                Input.Touch(Number(words, 1), Number(words, 2));
+                break;
+            case "move":
+                Input.Move(Number(words, 1), Number(words, 2));
+                break;
+            case "release":
+                Input.Release();
+                break;
+            case "press":
+                Button button = FindButton(rest);
+                if (button == null)
+                    output.WriteLine("no button named " + rest);
+                else if (!button.Click())
+                    output.WriteLine(rest + " cannot be pressed now");
+                break;
+            case "show":
+                Show(output);
+                break;
+            default:
+                output.WriteLine("unknown command: " + words[0] + " (wait S, press NAME, touch X Y, move X Y, release, show, quit)");
+                break;
+        }
+        return true;
+    }
+
+    static float Number(string[] words, int index) =>
+        words.Length > index && float.TryParse(words[index], NumberStyles.Float, CultureInfo.InvariantCulture, out float value) ? value : 0;
+
+    // The plane grid's items are named Plane0, Plane1... by their place in the grid.
+    static string ButtonName(Button button) =>
+        button.transform.parent != null && button.transform.parent.name == "SelectionGrid"
+            ? "Plane" + button.transform.GetSiblingIndex() : button.gameObject.name;
+
+    public static Button FindButton(string name) =>
+        Host.Objects.Select(o => o.GetComponent<Button>()).FirstOrDefault(b => b != null && ButtonName(b) == name);
+
+    /// <summary>Prints what the screen shows: menu state, texts, labels, music, plane and missiles.</summary>
+    public static void Show(TextWriter output)
+    {
+        UIManager ui = UIManager.Instance;
+        Animator menu = ui.menu_Animator;
+        output.WriteLine("menu: " + (menu.lastTrigger ?? "-") + string.Concat(menu.bools.Select(b => " " + b.Key + "=" + b.Value)));
+        output.WriteLine("panels:" + string.Concat(new[] { ui.panel_gameoverBase, ui.panel_gameoverChallenge, ui.rewardVideo, ui.planeSelection_Panel, ui.unlockedWith_Panel }
+            .Where(p => p != null && p.activeInHierarchy).Select(p => " " + p.name)));
+        if (ui.rewardVideo.activeInHierarchy)
+            output.WriteLine("video offer: countdown " + ui.rewardVideo.transform.GetChild(0).GetChild(0).GetComponent<Image>().fillAmount.ToString("0.00")
+                + (ui.rewardVideoButton.interactable ? ", WatchVideo enabled" : ", WatchVideo disabled"));
+        float bannerY = ((RectTransform)ui.unlockedFeaturePanel.transform).anchoredPosition.y;
+        if (bannerY < 70)
+            output.WriteLine("unlock banner: " + ui.unlockedFeaturePanel.transform.GetChild(0).GetComponent<Image>().sprite?.name + " at y " + bannerY.ToString("0"));
+        foreach (GameObject go in Host.Objects.Where(o => o.activeInHierarchy))
+        {
+            string text = go.GetComponent<Text>()?.text ?? go.GetComponent<TMP_Text>()?.text;
+            if (!string.IsNullOrEmpty(text))
+                output.WriteLine("  " + go.name + ": " + text);
+        }
+        foreach (var label in GUI.labels)
+            output.WriteLine("  " + label.Key + " (label): " + label.Value);
+        output.WriteLine("music:" + string.Concat(Host.Objects.Select(o => o.GetComponent<AudioSource>())
+            .Where(a => a != null && a.loop && a.isPlaying).Select(a => " [" + a.clip.name + " " + a.volume.ToString("0.0") + "]")));
+        output.WriteLine("selected: plane " + Features.GetPlayerId() + ", fever " + Features.GetFeverActual() + ", background " + Features.GetBackgroundActual()
+            + ", coins " + Features.GetCoins() + (Time.timeScale != 1 ? ", time scale " + Time.timeScale : ""));
+        if (Player.Instance != null)
+        {
+            Transform plane = Player.Instance.transform;
+            output.WriteLine("plane: " + ((Vector2)plane.position) + " heading " + plane.eulerAngles.z.ToString("0") + "°, fever gauge "
+                + FindObject<FeverManager>().feverBarre.material.GetFloat("_amound").ToString("0.00") + (EventsManager.feverUnabled ? " (FEVER x" + EventsManager.comboCount + ")" : ""));
+        }
+        var live = GamePlayManager.Instance.listMissiles.Where(m => m != null && !m.GetComponent<Missile>().dead).ToList();
+        output.WriteLine("missiles: " + live.Count + string.Concat(live.Select(m => " " + m.GetComponent<Missile>().missileType + ((Vector2)m.transform.position))));
+    }
+
+    static T FindObject<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+}
