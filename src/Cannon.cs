@@ -2,14 +2,16 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// A zeppelin's gun. While the game runs it fires a missile at the plane every fireRate seconds,
-/// from a point fireDistance beyond itself, outside its own and its zeppelin's colliders.
+/// A zeppelin's gun. While the game runs and the plane is within range it fires a missile at it
+/// every fireRate seconds, from a point fireDistance beyond itself, outside its own and its
+/// zeppelin's colliders.
 /// </summary>
 public class Cannon : MonoBehaviour
 {
     public int missileID = 0;
     public float fireRate = 4f;
     public float fireDistance = 1.5f;
+    public float range = 15f;
 
     // Set by Ennemy.Init.
     public Ennemy ennemy;
@@ -28,7 +30,7 @@ public class Cannon : MonoBehaviour
         {
             yield return wait;
 
-            if (GameManager.gameMod == GameManager.GameMod.InGame && !dead)
+            if (GameManager.gameMod == GameManager.GameMod.InGame && !dead && Vector3.Distance(transform.position, Player.Instance.transform.position) < range)
             {
                 // Fires outwards from the zeppelin; the missile then turns to home in on the plane.
                 Vector3 outward = (transform.position - transform.parent.position).normalized;

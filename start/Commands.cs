@@ -60,6 +60,8 @@ public static class Commands
                 Button button = FindButton(rest);
                 if (button == null)
                     output.WriteLine("no button named " + rest);
+                else if (!OnScreen(rest))
+                    output.WriteLine(rest + " is not on the screen now");
                 else if (!button.Click())
                     output.WriteLine(rest + " cannot be pressed now");
                 break;
@@ -81,6 +83,18 @@ public static class Commands
         button.transform.parent != null && button.transform.parent.name == "SelectionGrid"
             ? "Plane" + button.transform.GetSiblingIndex() : button.gameObject.name;
 
+    // Which screen of the menu's animator shows a button: Retry and Home on the game over and
+    // challenge screens, the offer's buttons on their panel, the rest on the main menu.
+    static bool OnScreen(string name)
+    {
+        string state = UIManager.Instance.menu_Animator.lastTrigger;
+        if (name == "Retry")
+            return state == "ShowGameOver";
+        if (name == "Home")
+            return state == "ShowGameOver" || state == "ShowChallengeSucceded";
+        return name == "WatchVideo" || name == "NoThanks" || state == null || state == "ShowMainMenu" || state == "showhideOptionPanel";
+    }
+
     public static Button FindButton(string name) =>
         Host.Objects.Select(o => o.GetComponent<Button>()).FirstOrDefault(b => b != null && ButtonName(b) == name);
 
@@ -98,12 +112,12 @@ public static class Commands
         float bannerY = ((RectTransform)ui.unlockedFeaturePanel.transform).anchoredPosition.y;
         if (bannerY < 70)
             output.WriteLine("unlock banner: " + ui.unlockedFeaturePanel.transform.GetChild(0).GetComponent<Image>().sprite?.name + " at y " + bannerY.ToString("0"));
-        foreach (GameObject go in Host.Objects.Where(o => o.activeInHierarchy))
-        {
-            string text = go.GetComponent<Text>()?.text ?? go.GetComponent<TMP_Text>()?.text;
-            if (!string.IsNullOrEmpty(text))
-                output.WriteLine("  " + go.name + ": " + text);
-        }
+        // Texts on the canvas itself one a line; those of a panel together on its line.
+        var texts = Host.Objects.Where(o => o.activeInHierarchy)
+            .Select(o => (o, text: o.GetComponent<Text>()?.text ?? o.GetComponent<TMP_Text>()?.text)).Where(t => !string.IsNullOrEmpty(t.text));
+        foreach (var panel in texts.GroupBy(t => Panel(t.o.transform)))
+            output.WriteLine("  " + (panel.Key == null ? string.Join("\n  ", panel.Select(t => t.o.name + ": " + t.text))
+                : panel.Key.name + ": " + string.Join(", ", panel.Select(t => t.o.name + "=" + t.text))));
         foreach (var label in GUI.labels)
             output.WriteLine("  " + label.Key + " (label): " + label.Value);
         output.WriteLine("music:" + string.Concat(Host.Objects.Select(o => o.GetComponent<AudioSource>())
@@ -117,7 +131,17 @@ public static class Commands
                 + FindObject<FeverManager>().feverBarre.material.GetFloat("_amound").ToString("0.00") + (EventsManager.feverUnabled ? " (FEVER x" + EventsManager.comboCount + ")" : ""));
         }
         var live = GamePlayManager.Instance.listMissiles.Where(m => m != null && !m.GetComponent<Missile>().dead).ToList();
+        output.WriteLine("zeppelins:" + string.Concat(Host.Objects.Where(o => o.GetComponent<Ennemy>() != null)
+            .Select(z => " " + ((Vector2)z.transform.position) + " with " + z.transform.Cast<Transform>().Count(c => c.GetComponent<Cannon>() != null) + " cannons")));
         output.WriteLine("missiles: " + live.Count + string.Concat(live.Select(m => " " + m.GetComponent<Missile>().missileType + ((Vector2)m.transform.position))));
+    }
+
+    // The canvas's child that holds this object, or null for the canvas's own texts and world texts.
+    static Transform Panel(Transform t)
+    {
+        while (t.parent != null && t.parent.parent != null)
+            t = t.parent;
+        return t.parent != null && t.parent.name == "Menu" && t.childCount > 0 ? t : null;
     }
 
     static T FindObject<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();

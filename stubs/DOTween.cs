@@ -90,7 +90,8 @@ namespace DG.Tweening
             {
                 if (t.killed || t.done || t.owner != null) continue;
                 float dt = t.unscaled ? unscaledDeltaTime : deltaTime;
-                t.Advance(ref dt);
+                // Safe mode: a callback that throws is logged and its tween killed.
+                if (!Host.Guard("tween", () => t.Advance(ref dt))) t.Kill();
             }
             active.RemoveAll(t => t.killed || t.done || t.owner != null);
         }

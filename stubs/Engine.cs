@@ -367,14 +367,20 @@ namespace UnityEngine
         {
             MethodInfo m = Message(b.GetType(), name);
             if (m == null) return;
-            object result;
-            try { result = m.Invoke(b, m.GetParameters().Length == 0 ? null : args); }
-            catch (TargetInvocationException e)
+            object result = null;
+            if (Guard($"{b.GetType().Name}.{name} on {b.gameObject.name}", () => result = m.Invoke(b, m.GetParameters().Length == 0 ? null : args))
+                && result is IEnumerator routine && b is MonoBehaviour mb) mb.StartCoroutine(routine);
+        }
+
+        /// <summary>Runs script code; an exception is logged and the frame goes on, as in the engine.</summary>
+        public static bool Guard(string where, Action action)
+        {
+            try { action(); return true; }
+            catch (Exception e)
             {
-                Console.WriteLine($"Exception in {b.GetType().Name}.{name} on {b.gameObject.name}: {e.InnerException}");
-                return;
+                Console.WriteLine($"Exception in {where}: {(e is TargetInvocationException t ? t.InnerException : e)}");
+                return false;
             }
-            if (result is IEnumerator routine && b is MonoBehaviour mb) mb.StartCoroutine(routine);
         }
 
         internal static void Wake(Behaviour b)
@@ -510,7 +516,8 @@ namespace UnityEngine
             Each("FixedUpdate");
             Physics2D.Step();
             Each("Update");
-            foreach (Coroutine c in coroutines.ToList()) c.Tick();
+            foreach (Coroutine c in coroutines.ToList())
+                if (!Guard("coroutine of " + c.owner.GetType().Name, c.Tick)) c.done = true;
             coroutines.RemoveAll(c => c.done);
             DG.Tweening.DOTween.Step(Time.deltaTime, Time.unscaledDeltaTime);
             foreach (GameObject go in objects.ToList())

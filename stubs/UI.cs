@@ -36,13 +36,15 @@ namespace UnityEngine.UI
         {
             List<Action> listeners = new List<Action>();
             public void AddListener(Action call) => listeners.Add(call);
-            public void Invoke() { foreach (Action a in listeners.ToArray()) a(); }
+            public void Invoke() { foreach (Action a in listeners.ToArray()) Host.Guard("button listener", a); }
         }
 
-        /// <summary>Host side: a tap on the button, which does something only while it is interactable.</summary>
+        /// <summary>Host side: a tap on the button, which acts only while it and its canvas group are interactable.</summary>
         public bool Click()
         {
             if (!interactable || !enabled || !gameObject.activeInHierarchy) return false;
+            for (Transform t = transform; t != null; t = t.parent)
+                if (t.GetComponent<CanvasGroup>() is CanvasGroup group && !group.interactable) return false;
             onClick.Invoke();
             return true;
         }
