@@ -130,7 +130,7 @@ namespace PaperPlaneTools
     {
         public static readonly RateBox Instance = new RateBox();
 
-        int checks;
+        static int checks;
 
         /// <summary>Prompt frequency: true on every third check.</summary>
         public bool CheckConditionsAreMet()
