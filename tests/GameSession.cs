@@ -92,12 +92,11 @@ public sealed class GameSession : IDisposable
         Do("wait 0.1");
     }
 
-    /// <summary>Flies tight circles, finger going round, so that chasing missiles stay inside the
-    /// fever zone until fever starts.</summary>
-    public void StartFever()
+    /// <summary>Flies tight circles, finger going round, for some seconds or until done.</summary>
+    public void Circle(float seconds, Func<bool> done)
     {
         Do("touch 540 960", "wait 0.05");
-        for (int frame = 0; frame < 1200 && !EventsManager.feverUnabled; frame++)
+        for (int frame = 0; frame < seconds * 60 && !done(); frame++)
         {
             double angle = (90 - 3 * frame) * Math.PI / 180;
             Input.Move(540 + 70 * (float)Math.Cos(angle), 890 + 70 * (float)Math.Sin(angle));
@@ -105,6 +104,9 @@ public sealed class GameSession : IDisposable
         }
         Do("release");
     }
+
+    /// <summary>Circles so that chasing missiles stay inside the fever zone until fever starts.</summary>
+    public void StartFever() => Circle(20, () => EventsManager.feverUnabled);
 
     /// <summary>Crashes and declines the video, back on the game over screen.</summary>
     public void EndRun()
