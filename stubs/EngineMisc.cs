@@ -191,7 +191,6 @@ namespace UnityEngine
         public Dictionary<int, float> layerWeights = new Dictionary<int, float>();
         public void SetTrigger(string name) => lastTrigger = name;
         public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
         public void SetLayerWeight(int layer, float weight) => layerWeights[layer] = weight;
     }
 

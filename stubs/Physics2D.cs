@@ -9,7 +9,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public Vector2 offset;
-        public bool isTrigger = true;
         internal Vector3 Center => transform.TransformPoint(offset);
         internal bool Active => !destroyed && enabled && !gameObject.destroyed && !gameObject.prefab && gameObject.activeInHierarchy;
     }
