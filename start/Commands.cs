@@ -122,7 +122,7 @@ public static class Commands
             output.WriteLine("  " + label.Key + " (label): " + label.Value);
         output.WriteLine("music:" + string.Concat(Host.Objects.Select(o => o.GetComponent<AudioSource>())
             .Where(a => a != null && a.loop && a.isPlaying).Select(a => " [" + a.clip.name + " " + a.volume.ToString("0.0") + "]")));
-        output.WriteLine("selected: plane " + Features.GetPlayerId() + ", fever " + Features.GetFeverActual() + ", background " + Features.GetBackgroundActual()
+        output.WriteLine("selected: plane " + Features.GetPlayerId() + ", fever " + Selected("FeverSelector") + ", background " + Selected("BackgroundSelector")
             + ", coins " + Features.GetCoins() + (Time.timeScale != 1 ? ", time scale " + Time.timeScale : ""));
         if (Player.Instance != null)
         {
@@ -143,6 +143,8 @@ public static class Commands
             t = t.parent;
         return t.parent != null && t.parent.name == "Menu" && t.childCount > 0 ? t : null;
     }
+
+    static string Selected(string selector) => Host.Objects.First(o => o.name == selector).transform.parent.name;
 
     static T FindObject<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 }
