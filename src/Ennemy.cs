@@ -17,12 +17,14 @@ public class Ennemy : MonoBehaviour
     {
         EventsManager.OnShowMainMenu += OnLeaveRun;
         EventsManager.OnRetryGame += OnLeaveRun;
+        EventsManager.OnGameOver += OnLeaveRun;
     }
 
     private void OnDestroy()
     {
         EventsManager.OnShowMainMenu -= OnLeaveRun;
         EventsManager.OnRetryGame -= OnLeaveRun;
+        EventsManager.OnGameOver -= OnLeaveRun;
     }
 
     public void Init()
@@ -73,7 +75,7 @@ public class Ennemy : MonoBehaviour
         Destroy(gameObject);
     }
 
-    // A zeppelin left from the last run goes when the player retries or goes home.
+    // A zeppelin goes with its cannons at game over, or when the player retries or goes home.
     private void OnLeaveRun()
     {
         dead = true;

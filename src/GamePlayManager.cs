@@ -308,7 +308,7 @@ public class GamePlayManager : MonoBehaviour
     public static void RemoveZeppelin()
     {
         zeppelinTotal--;
-        UIManager.Instance.SetScore(zeppelinTotal.ToString()+"/"+zeppelinToSpawn.ToString());
+        UIManager.Instance.SetScore((zeppelinToSpawn-zeppelinTotal).ToString()+"/"+zeppelinToSpawn.ToString());
     }
 
     IEnumerator GamePlayFeverCountProcess()

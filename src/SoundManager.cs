@@ -140,7 +140,7 @@ public class SoundManager : MonoBehaviour
         if (totalMute || mute)
             return;
 
-        if (gameplayMusic.isPlaying)
+        if (gameplayMusic.isPlaying && !DOTween.IsTweening(gameplayMusic))
             return;
 
         gameplayMusic.DOKill();
@@ -180,7 +180,7 @@ public class SoundManager : MonoBehaviour
         if (totalMute || mute)
             return;
 
-        if (planeMusic.isPlaying)
+        if (planeMusic.isPlaying && !DOTween.IsTweening(planeMusic))
             return;
 
         planeMusic.DOKill();

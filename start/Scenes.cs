@@ -11,7 +11,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class Scenes
 {
-    public const string NoAdsProduct = "noads";
+    public const string NoAdsProduct = "io.voodoo.goplane1.noads";
 
     static readonly string[] soundsFX = { "BUTTON SHORT", "BOMB FEVER HIT", "PLAN CLIGNOTAGE V1", "COIN SOUND", "BOMB MISSILS HIT", "CRASH" };
     static readonly string[] musics = { "ATMOSPHERE MENU LOOP", "MELO", "MELO FEVER LOOP", "PLANE LOOP", "SCANNER ROUGE LONG", "SCANNER BLANC" };
@@ -153,7 +153,9 @@ public static class Scenes
                 feverCloudsExplosionColor = Color.white,
             };
         }
-        feverMats = new[] { new Material("Landscape", "_ExplosionLerp", "_FeverLerp"), new Material("Clouds", "_ExplosionLerp", "_FeverLerp") };
+        // The landscape and clouds materials: FeverManager sets their fever colours, FXManager fades them.
+        feverMats = new[] { new Material("Landscape", "_ExplosionLerp", "_FeverLerp", "_BaseColorFever", "_FeverExplosionColor"),
+            new Material("Clouds", "_ExplosionLerp", "_FeverLerp", "_FeverColor", "_FeverExplosionColor") };
     }
 
     static GameObject MakePlane(int id)
@@ -251,7 +253,7 @@ public static class Scenes
         feverZone.color = new Color(1, 0.2f, 0.2f, 0);
 
         GameObject background = Obj("Background");
-        Sprite(background, "background", new Material("Background", "_BaseColorFever", "_FeverExplosionColor"));
+        Sprite(background, "background", feverMats[0]);
         SetSortingLayer sorting = background.AddComponent<SetSortingLayer>();
         sorting.sortingLayer = "Background";
         sorting.orderInLayer = -10;
@@ -287,8 +289,8 @@ public static class Scenes
         fever.feverZone = feverZone;
         fever.comboCounter = Tmp("Combo", canvas);
         fever.feverBarre = Sprite(feverBar, "fever bar", new Material("FeverBar", "_Alpha", "_amound"));
-        fever.backgroundMaterial = background.GetComponent<SpriteRenderer>().material;
-        fever.cloudMaterial = new Material("Clouds", "_FeverColor", "_FeverExplosionColor");
+        fever.backgroundMaterial = feverMats[0];
+        fever.cloudMaterial = feverMats[1];
         fever.feverFeatures = feverFeatures;
 
         SoundManager sound = Obj("SoundManager").AddComponent<SoundManager>();
@@ -340,7 +342,9 @@ public static class Scenes
         Press("Play", canvas, () => game.StartGame(0));
         Press("Retry", canvas, () => game.RetryGame());
         Press("Home", canvas, () => game.ShowMainMenu());
-        Press("Options", canvas, () => ui.ShowHideOptions());
+        // The options trigger opens the option buttons' panel, or closes it when it is open.
+        GameObject options = ui.optionButtons.gameObject;
+        Press("Options", canvas, () => { options.SetActive(animator.lastTrigger != "showhideOptionPanel" || !options.activeSelf); ui.ShowHideOptions(); });
         Press("Vibration", ui.optionButtons, () => ui.Vibrations());
         ui.img_vibe = ui.optionButtons.GetChild(0).GetComponent<Image>();
         ui.s_vibe_active = Art("vibration on");
@@ -350,6 +354,7 @@ public static class Scenes
         ui.s_noAds_active = Art("no ads");
         ui.s_noAds_unactive = Art("no ads bought");
         Press("Restore", ui.optionButtons, () => purchase.RestorePurchases());
+        options.SetActive(false);
 
         // The plane selection: UIManager fills the grid and wires its items.
         ui.planeSelection_Panel = Ui("PlaneSelectionPanel", canvas);

@@ -66,6 +66,12 @@ namespace DG.Tweening
             return count;
         }
 
+        // Whether a tween playing on its own has this object as its target.
+        public static bool IsTweening(object target)
+        {
+            return active.Exists(t => !t.killed && !t.done && t.owner == null && ReferenceEquals(t.target, target));
+        }
+
         internal static T Add<T>(T t) where T : Tween
         {
             active.Add(t);

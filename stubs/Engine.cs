@@ -525,6 +525,12 @@ namespace UnityEngine
             Each("LateUpdate");
             GUI.labels.Clear();
             Each("OnGUI");
+            DestroyDue();
+        }
+
+        /// <summary>Carries out the destroys that are due: at the end of a frame, or of a tap between frames.</summary>
+        internal static void DestroyDue()
+        {
             foreach (var d in destroys.ToList())
                 if (d.at <= Time.time) { destroys.Remove(d); DestroyNow(d.obj); }
         }

@@ -31,8 +31,9 @@ namespace UnityEngine
         {
             get
             {
+                string saved = values == null && File.Exists(Path) ? File.ReadAllText(Path) : "";
                 if (values == null)
-                    values = File.Exists(Path) ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(Path)) : new Dictionary<string, JsonElement>();
+                    values = saved.Trim() != "" ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(saved) : new Dictionary<string, JsonElement>();
                 return values;
             }
         }

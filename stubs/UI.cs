@@ -46,6 +46,7 @@ namespace UnityEngine.UI
             for (Transform t = transform; t != null; t = t.parent)
                 if (t.GetComponent<CanvasGroup>() is CanvasGroup group && !group.interactable) return false;
             onClick.Invoke();
+            Host.DestroyDue();
             return true;
         }
 

@@ -20,7 +20,7 @@ public class JobTests
         using var game = new GameSession("en_US", null, "Coins", 120, "playerID", 3, "FeatureUnlocked3", 1, "FeatureUnlocked1", 1,
             "feverActual", 1, "feverUnlocked1", 1, "backgroundActual", 2, "backgroundUnlocked2", 1, "TimeTrial", 3,
             "_StartTime", DaysAgo(3), "_LastTime", DaysAgo(1));
-        string screen = game.Screen();
+        string screen = game.Do("press Challenges", "press Skins", "show");
 
         Assert.Contains("TapToPlay: Tap to play", screen);
         Assert.Contains("TotalCoins: 120", screen);
@@ -32,9 +32,7 @@ public class JobTests
         Assert.Equal("Background2", GameSession.Find("BackgroundSelector").transform.parent.name);
         Assert.Equal(3, Features.GetSpecificScore(Features.FeatureType.DaysPlayed));
         Assert.True(Features.UnlockedFeature(4));
-        Assert.Equal(0.1f, Grid(5).GetComponent<Image>().color.a);
-        Assert.Equal("New(Clone)", Grid(1).GetChild(0).name);
-        Assert.Equal("SelectionIcon", Grid(3).GetChild(0).name);
+        Assert.Contains("plane grid: 0, 1 new, 2 locked, 3 selected, 4 new, 5 locked,", screen);
 
         float y = GameSession.Plane.position.y;
         game.Do("wait 1");
@@ -76,8 +74,9 @@ public class JobTests
         Assert.True(EventsManager.feverUnabled);
         Assert.True(int.Parse(GameSession.Text<Text>("Score").text) >= 50);
         Assert.Equal(6, Player.Instance.speed);
-        game.Do("wait 1");
-        Assert.Contains("[MELO FEVER LOOP 1.0]", game.Screen());
+        string fever = game.Do("wait 1", "show");
+        Assert.Contains("[MELO FEVER LOOP 1.0]", fever);
+        Assert.Contains("landscape RGBA(1.00, 0.30, 0.10, 1.00) at 1.00, clouds RGBA(1.00, 0.30, 0.10, 1.00) at 1.00", fever);
         Assert.True(EventsManager.comboCount > 1);
         Assert.Equal("x" + EventsManager.comboCount, GameSession.Text<TextMeshProUGUI>("Combo").text);
 
@@ -135,6 +134,7 @@ public class JobTests
         Assert.Equal(GameManager.GameMod.InGame, GameManager.gameMod);
         Assert.Contains("missiles: 0", game.Screen());
         Assert.Contains("PLAN CLIGNOTAGE V1", string.Join(" ", Host.Objects.Select(o => o.name)));
+        Assert.Contains("music: [MELO 0.5] [PLANE LOOP 1.0]", game.Do("wait 1", "show"));
 
         game.Crash();
         Assert.Contains("WatchVideo disabled", game.Screen());
@@ -144,7 +144,7 @@ public class JobTests
         game.Do("press NoThanks", "wait 0.1");
         Assert.Equal(GameManager.GameMod.GameOver, GameManager.gameMod);
 
-        game.Do("press Retry", "wait 1");
+        Assert.Contains("[MELO 0.5] [PLANE LOOP 1.0]", game.Do("press Retry", "wait 1", "show"));
         game.Crash();
         Assert.Contains("WatchVideo enabled", game.Screen());
     }
@@ -155,8 +155,8 @@ public class JobTests
         using var game = new GameSession();
         game.Do("press Play", "wait 1");
         UnityEngine.Object.Instantiate(FXManager.Instance.items[0], GameSession.Plane.position + GameSession.Plane.up * 2, Quaternion.identity);
-        game.Do("wait 0.5");
-        Assert.True(Player.Instance.defenseActive);
+        Assert.Contains("items: ShieldItem(", game.Screen());
+        Assert.Contains(", shield up", game.Do("wait 0.5", "show"));
 
         game.Crash();
         Assert.False(Player.Instance.defenseActive);
@@ -193,16 +193,16 @@ public class JobTests
         using var game = new GameSession();
         foreach (var (card, goal) in new[] { ("TimeTrial", "10s"), ("MissilesWaves", "0/2"), ("FeverCount", "0/1"), ("DestroyZeppelins", "0/1") })
         {
-            game.Do("press " + card, "wait 0.1");
+            game.Do("press Challenges", "press " + card, "wait 0.1");
             Assert.Equal(card, GameManager.gamePlay.ToString());
             Assert.Equal(goal, GameSession.Text<Text>("Score").text);
             game.EndRun();
             game.Do("press Home");
         }
-        game.Do("press Runner", "wait 3");
+        game.Do("press Challenges", "press Runner", "wait 3");
         Assert.NotEmpty(GamePlayManager.Instance.listMissiles);
         game.EndRun();
-        game.Do("press Home", "press Missile", "wait 3");
+        game.Do("press Home", "press Challenges", "press Missile", "wait 3");
         Assert.Empty(GamePlayManager.Instance.listMissiles);
     }
 
@@ -210,7 +210,7 @@ public class JobTests
     public void ASucceededChallengeCountsUpItsRewardAndLevelsUp()
     {
         using var game = new GameSession("en_US", null, "Coins", 100, "PlaneIO", 2);
-        game.Do("press PlaneIO");
+        game.Do("press Challenges", "press PlaneIO");
         RunUntil(() => UIManager.Instance.menu_Animator.lastTrigger == "ShowChallengeSucceded", 3);
 
         Assert.Contains("menu: ShowChallengeSucceded", game.Screen());
@@ -223,14 +223,14 @@ public class JobTests
         game.Do("wait 1.5", "press Home", "wait 0.1");
         Assert.Equal("110", GameSession.Text<TextMeshProUGUI>("ChallengeCoins").text);
         Assert.Equal("+0", GameSession.Text<TextMeshProUGUI>("ChallengeAddedCoins").text);
-        Assert.Contains("PlaneIOLevel=3, PlaneIOReward=+15", game.Screen());
+        Assert.Contains("PlaneIOLevel=3, PlaneIOReward=+15", game.Do("press Challenges", "show"));
     }
 
     [Fact]
     public void MissilesBringDownTheZeppelinsAndWinTheChallenge()
     {
         using var game = new GameSession();
-        game.Do("press DestroyZeppelins", "wait 0.2");
+        game.Do("press Challenges", "press DestroyZeppelins", "wait 0.2");
         GameObject zeppelin = GameSession.Find("Zeppelin(Clone)");
         for (int cannons = 2; cannons >= 0; cannons--)
         {
@@ -239,16 +239,25 @@ public class JobTests
             Assert.Equal(cannons, zeppelin.transform.Cast<Transform>().Count(c => c.GetComponent<Cannon>() != null));
         }
         Assert.True(zeppelin == null);
-        Assert.Equal("0/1", GameSession.Text<Text>("Score").text);
+        Assert.Equal("1/1", GameSession.Text<Text>("Score").text);
         Assert.Contains("menu: ShowChallengeSucceded", game.Screen());
         Assert.Equal(2, game.Saved("DestroyZeppelins").GetInt32());
+
+        // Flying into a zeppelin ends the run once, with its zeppelins gone and no slow motion left.
+        game.Do("press Home", "press Challenges", "press DestroyZeppelins");
+        RunUntil(() => UIManager.Instance.rewardVideo.activeSelf, 10);
+        string over = game.Do("press NoThanks", "wait 1", "show");
+        Assert.Contains("panels: ChallengeOverPanel\n", over.Replace("\r", ""));
+        Assert.Contains("zeppelins:\n", over.Replace("\r", ""));
+        Assert.Equal(1, Time.timeScale);
+        Assert.Equal("0/2", GameSession.Text<Text>("Score").text);
     }
 
     [Fact]
     public void MissilesWavesCountsExplodedMissilesWithPointPopups()
     {
         using var game = new GameSession();
-        game.Do("press MissilesWaves", "wait 0.2");
+        game.Do("press Challenges", "press MissilesWaves", "wait 0.2");
         Vector3 ahead = GameSession.Plane.position + GameSession.Plane.up * 4;
         GameSession.Missile(0, ahead);
         GameSession.Missile(0, ahead);
@@ -265,7 +274,7 @@ public class JobTests
     public void FeverCountChallengeSucceedsAfterItsFevers()
     {
         using var game = new GameSession();
-        game.Do("press FeverCount", "wait 0.5");
+        game.Do("press Challenges", "press FeverCount", "wait 0.5");
         game.StartFever();
         Assert.Equal("1/1", GameSession.Text<Text>("Score").text);
         game.Do("wait 2.5");
@@ -298,8 +307,7 @@ public class JobTests
         game.Do("press Fever1", "wait 0.1");
         Assert.Equal(25, game.Saved("Coins").GetInt32());
         Assert.Equal(1, game.Saved("feverActual").GetInt32());
-        Assert.Equal("Fever1Effect(Clone)", GameSession.Plane.Cast<Transform>().First(c => c.tag == "FeverKillMissile").GetChild(0).name);
-        Assert.Equal(0.6f, FXManager.FindObjectOfType<FeverManager>().backgroundMaterial.GetColor("_BaseColorFever").g);
+        Assert.Contains("fever style: Fever1Effect, landscape RGBA(0.20, 0.60, 1.00, 1.00) at 0.00, clouds RGBA(0.20, 0.60, 1.00, 1.00)", game.Screen());
 
         game.Do("press Fever2", "press Fever0");
         Assert.Equal(25, game.Saved("Coins").GetInt32());
@@ -332,25 +340,34 @@ public class JobTests
         Assert.Contains("menu: showhideOptionPanel", game.Screen());
         game.Do("press Vibration");
         Assert.Equal(0, game.Saved("Vibrations").GetInt32());
-        Assert.Equal("vibration off", GameSession.Find("Vibration").GetComponent<Image>().sprite.name);
+        Assert.Contains("options: vibration off, sound on", game.Screen());
         Assert.Contains("Handheld.Vibrate", game.Do("press Vibration"));
 
         game.Do("press Mute", "wait 2.5", "press Background0");
         Assert.Equal(1, game.Saved("Mute").GetInt32());
-        Assert.Equal("sound off", GameSession.Find("Mute").GetComponent<Image>().sprite.name);
+        Assert.Contains("options: vibration on, sound off", game.Screen());
         Assert.Contains("music:\n", game.Screen().Replace("\r", ""));
         Assert.Null(GameSession.Find("SoundFX BUTTON SHORT"));
     }
 
     [Fact]
-    public void NoAdsPurchaseIsDeclinedAndPremiumStaysOff()
+    public void NoAdsPurchaseIsDeclinedAndOnlyAPaidAnswerRemovesTheAds()
     {
         using var game = new GameSession();
-        game.Do("press NoAds", "press Restore");
+        game.Do("press Options", "press NoAds", "press Restore");
         Assert.Contains("VoodooSauce.Purchase " + Scenes.NoAdsProduct, game.Log);
         Assert.Contains("VoodooSauce.RestorePurchases", game.Log);
         Assert.False(VoodooSauce.IsPremium());
-        Assert.Equal("no ads", GameSession.Find("NoAds").GetComponent<Image>().sprite.name);
+        Assert.Contains("options: vibration on, sound on, no ads\n", game.Screen().Replace("\r", ""));
+
+        // Here alone billing answers paid: it calls the registered delegate back as on a paid purchase.
+        UnityEngine.Object.FindObjectOfType<MyPurchaseDelegate>().OnPurchaseComplete(Scenes.NoAdsProduct);
+        Assert.True(VoodooSauce.IsPremium());
+        Assert.Contains("options: vibration on, sound on, no ads bought", game.Screen());
+        game.Do("press Play", "wait 1");
+        game.EndRun();
+        game.Do("wait 2.5");
+        Assert.DoesNotContain("VoodooSauce.ShowInterstitial", game.Log);
     }
 
     [Fact]

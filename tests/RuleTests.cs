@@ -121,7 +121,7 @@ public class RuleTests
     public void ScoreAndFeverUnlocksCountOnlyInTheEndlessMode()
     {
         using var game = new GameSession();
-        game.Do("press Runner", "wait 0.5");
+        game.Do("press Challenges", "press Runner", "wait 0.5");
         GamePlayManager.Instance.MissileCollision(Vector3.zero, GameSession.Missile(1, Vector3.one * 50), GameSession.Missile(1, -Vector3.one * 50));
         EventsManager.FeverMod();
         Assert.Equal("0", Score);
@@ -141,7 +141,7 @@ public class RuleTests
         using var game = new GameSession("en_US", null, "DestroyZeppelins", 3, "FeverCount", 3, "MissilesWaves", 3, "TimeTrial", 3);
         foreach (var (card, goal) in new[] { ("DestroyZeppelins", "0/3"), ("FeverCount", "0/3"), ("MissilesWaves", "0/6"), ("TimeTrial", "17s") })
         {
-            game.Do("press " + card, "wait 0.2");
+            game.Do("press Challenges", "press " + card, "wait 0.2");
             Assert.Equal(goal, Score);
             if (card == "DestroyZeppelins")
                 Assert.Equal(3, Host.Objects.Count(o => o.name == "Zeppelin(Clone)"));
@@ -159,7 +159,7 @@ public class RuleTests
     public void CannonsFireAtThePlaneOnlyWithinRange()
     {
         using var game = new GameSession();
-        game.Do("press DestroyZeppelins", "wait 0.1");
+        game.Do("press Challenges", "press DestroyZeppelins", "wait 0.1");
         Transform zeppelin = GameSession.Find("Zeppelin(Clone)").transform;
         GameSession.Plane.position = zeppelin.position - Vector3.up * 30;
         game.Circle(4.2f, () => false);
@@ -176,7 +176,7 @@ public class RuleTests
     public void MissilesThatLiveOutTheirLifeBlinkAndExplode()
     {
         using var game = new GameSession();
-        game.Do("press Missile", "wait 0.5");
+        game.Do("press Challenges", "press Missile", "wait 0.5");
         UnityEngine.Object.FindObjectOfType<GamePlayManager>().missilePrefabs[1].GetComponent<Missile>().life = 4;
         GameObject missile = GameSession.Missile(1, GameSession.Plane.position - GameSession.Plane.up * 12);
         SpriteRenderer sprite = missile.GetComponent<SpriteRenderer>();
