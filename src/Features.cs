@@ -58,6 +58,7 @@ public static class Features
 
     public static void SetBackgroundActual(int bgID)
     {
+        backgroundActual = bgID;
         PlayerPrefs.SetInt(backgroundActualPrefs, bgID);
     }
 
@@ -269,6 +270,7 @@ public static class Features
         bestScore = PlayerPrefs.GetInt(bestScorePrefs, 0);
         bestTimeRow = PlayerPrefs.GetInt(bestTimeRowPrefs, 0);
         maxMissileCollideCounter = PlayerPrefs.GetInt("maxMissileCollideCounter", 0);
+        feverMaxCounter = PlayerPrefs.GetInt("feverMaxCounter", 0);
 
         coins = PlayerPrefs.GetInt(coinsPrefs, 0);
         vibrations = PlayerPrefs.GetInt(vibrationPrefs, 1) == 0 ? false : true;
@@ -326,6 +328,11 @@ public static class Features
 
     public static void CheckUnlockFeature(int _score, FeatureType _featureType)
     {
+        if (_featureType == FeatureType.Fever && _score > feverMaxCounter)
+        {
+            feverMaxCounter = _score;
+            PlayerPrefs.SetInt("feverMaxCounter", feverMaxCounter);
+        }
         for (int i = 0; i < featuresList.Count; i++)
         {
             if (!featuresList[i].unlocked && featuresList[i].featureType == _featureType && featuresList[i].scoreToUnlock <= _score)

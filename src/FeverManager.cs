@@ -150,11 +150,12 @@ public class FeverManager : MonoBehaviour
 		{
 			if (missileInZone > 0)
 			{
-				// The hold timer runs at a quarter of real time, and each frame the gauge gains
-				// its square times the missile count, so filling speeds up the longer missiles
-				// stay near. After 2 s with one missile the timer is 0.5 and a frame adds 0.25.
+				// The hold timer runs at a quarter of real time, and each 60th of a second the
+				// gauge gains its square times the missile count, so filling speeds up the longer
+				// missiles stay near, at any frame rate. After 2 s with one missile the timer is
+				// 0.5 and a frame at 60 fps adds 0.25.
 				timeSinceAbsorbeBegin += Time.deltaTime / 4f;
-				absorbePartsTime += timeSinceAbsorbeBegin * timeSinceAbsorbeBegin * missileInZone;
+				absorbePartsTime += timeSinceAbsorbeBegin * timeSinceAbsorbeBegin * missileInZone * Time.deltaTime * 60;
 				if (!feverBarreActive)
 				{
 					feverBarreActive = true;

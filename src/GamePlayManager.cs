@@ -391,7 +391,7 @@ public class GamePlayManager : MonoBehaviour
 
             timeChallenge--;
             UIManager.Instance.SetScore(timeChallenge.ToString()+"s");
-            while(listMissiles.Count >= Mathf.Clamp(missileSinceLevelStart+3,3,10) && !EventsManager.feverUnabled)
+            while(timeChallenge > 0 && listMissiles.Count >= Mathf.Clamp(missileSinceLevelStart+3,3,10) && !EventsManager.feverUnabled)
             {
                 yield return new WaitForSeconds(1);
 

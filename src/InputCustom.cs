@@ -24,7 +24,7 @@ public class InputCustom : MonoBehaviour
     }
 
 
-    void FixedUpdate()
+    void Update()
     {
         if (GameManager.gameMod == GameManager.GameMod.InGame)
         {

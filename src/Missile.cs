@@ -116,6 +116,7 @@ public class Missile : MonoBehaviour
         s.SetLoops(-1);
 
         yield return new WaitForSeconds(1);
+        s.Kill();
         EventsManager.DestroyMissile(gameObject);
     }
 
@@ -227,6 +228,16 @@ public class Missile : MonoBehaviour
         yield return new WaitForSeconds(5);
 
         GameObject.Destroy(gameObject);
+    }
+
+    // However the missile goes (a Tracker destroys it when it flies too far), it leaves the events.
+    private void OnDestroy()
+    {
+        EventsManager.OnGameOver -= OnGameOver;
+        EventsManager.OnChallengeSucceeded -= OnGameOver;
+        EventsManager.OnChangeSpeed -= OnChangeSpeed;
+        EventsManager.OnEndFeverMod -= OnEndFeverMod;
+        EventsManager.OnDestroyAllMissiles -= OnGameOver;
     }
 
 

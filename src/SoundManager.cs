@@ -120,7 +120,7 @@ public class SoundManager : MonoBehaviour
         if (totalMute || mute)
             return;
 
-        if (menuMusic.isPlaying)
+        if (menuMusic.isPlaying && !DOTween.IsTweening(menuMusic))
             return;
 
         menuMusic.DOKill();

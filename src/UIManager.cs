@@ -70,9 +70,9 @@ using DG.Tweening.Core;
             // DOTween.Init(recycleAllByDefault, useSafeMode) runs before any tween below is
             // created.
             DOTween.Init(true, true);
-            // Starting with an empty sequence means OnUnlockFeature can call IsPlaying without a
-            // null check.
-            unlockFeatureSequence = DOTween.Sequence();
+            // Starting with an empty sequence means OnUnlockFeature can call IsActive without a
+            // null check. Kept out of recycling, so the reference never stands for another tween.
+            unlockFeatureSequence = DOTween.Sequence().SetRecyclable(false);
 
             // Subscribing in Awake puts the handlers in place before any Start can raise these
             // events.
@@ -447,9 +447,11 @@ using DG.Tweening.Core;
             go.GetComponent<RectTransform>().anchoredPosition = Vector2.one * 70;
             selectionGrid.transform.GetChild(id).GetComponent<Image>().color = Color.white; 
 
-            // While a banner is still playing, new unlocks are appended and queued. Each takes 4
-            // s: slide to -70 over 1 s, hold 2 s, slide back to 70 over 1 s.
-            if(!unlockFeatureSequence.IsPlaying()) unlockFeatureSequence = DOTween.Sequence();
+            // A started sequence takes no more parts, so each unlock gets its own, which waits
+            // for the banners still queued. Each takes 4 s: slide to -70 over 1 s, hold 2 s,
+            // slide back to 70 over 1 s.
+            float queued = unlockFeatureSequence.IsActive() ? unlockFeatureSequence.Duration() - unlockFeatureSequence.Elapsed() : 0;
+            unlockFeatureSequence = DOTween.Sequence().SetRecyclable(false).AppendInterval(queued);
             unlockFeatureSequence.
                 AppendCallback(() =>
                 {

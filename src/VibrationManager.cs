@@ -10,13 +10,21 @@ public class VibrationManager : MonoBehaviour {
     {
         if (!Vibration.HasVibrator())
         {
-            // Destroy is deferred and does not return, so the subscriptions below still run.
+            // Destroy is deferred and does not return, so the subscriptions below still run;
+            // OnDestroy removes them.
             Destroy(this);
         }
         
         EventsManager.OnProposeRewardedVideo += OnProposeRewardedVideo;
         EventsManager.OnGameOver += OnGameOver;
         EventsManager.OnFeverMod += OnFeverMod;
+    }
+
+    void OnDestroy()
+    {
+        EventsManager.OnProposeRewardedVideo -= OnProposeRewardedVideo;
+        EventsManager.OnGameOver -= OnGameOver;
+        EventsManager.OnFeverMod -= OnFeverMod;
     }
     
     private void OnFeverMod()

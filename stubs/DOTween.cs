@@ -95,9 +95,10 @@ namespace DG.Tweening
             foreach (Tween t in active.ToArray())
             {
                 if (t.killed || t.done || t.owner != null) continue;
-                float dt = t.unscaled ? unscaledDeltaTime : deltaTime;
+                float dt = t.unscaled ? unscaledDeltaTime : deltaTime, before = dt;
                 // Safe mode: a callback that throws is logged and its tween killed.
                 if (!Host.Guard("tween", () => t.Advance(ref dt))) t.Kill();
+                t.played += before - dt;
             }
             active.RemoveAll(t => t.killed || t.done || t.owner != null);
         }
@@ -115,6 +116,7 @@ namespace DG.Tweening
         internal object target;
         internal Sequence owner;
         internal bool killed, done;
+        internal float played;
         internal int loops = 1, loopsDone;
         internal Ease ease = Ease.OutQuad;
         internal bool unscaled;
@@ -134,6 +136,26 @@ namespace DG.Tweening
         {
             return true;
         }
+
+        // Not killed and not completed.
+        public bool IsActive()
+        {
+            return !killed && !done;
+        }
+
+        // All loops; infinite loops last forever.
+        public float Duration()
+        {
+            return loops < 0 ? float.PositiveInfinity : LoopDuration() * loops;
+        }
+
+        // Time played so far, all loops.
+        public float Elapsed()
+        {
+            return played;
+        }
+
+        internal abstract float LoopDuration();
 
         // Plays the current loop by dt. Returns true when the loop ended, leaving in dt the time
         // it did not use; returns false while it still runs (or was killed).
@@ -216,6 +238,11 @@ namespace DG.Tweening
         {
             elapsed = 0;
         }
+
+        internal override float LoopDuration()
+        {
+            return duration;
+        }
     }
 
     public class Sequence : Tween
@@ -255,6 +282,13 @@ namespace DG.Tweening
         internal override bool HasWork()
         {
             return parts.Count > 0;
+        }
+
+        internal override float LoopDuration()
+        {
+            float sum = 0;
+            foreach (Tween t in parts) sum += t.Duration();
+            return sum;
         }
 
         protected override bool PlayLoop(ref float dt)
@@ -300,6 +334,12 @@ namespace DG.Tweening
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
         {
             t.unscaled = isIndependentUpdate;
+            return t;
+        }
+
+        // The stand-in keeps no pool of tweens to recycle.
+        public static T SetRecyclable<T>(this T t, bool recyclable) where T : Tween
+        {
             return t;
         }
 

@@ -126,6 +126,8 @@ public class JobTests
     {
         using var game = new GameSession();
         game.Do("press Play", "wait 1");
+        // One missile flies too far and is gone; the rest are cleared by the video.
+        GameSession.Missile(1, GameSession.Plane.position + Vector3.right * 30);
         GameSession.Missile(1, GameSession.Plane.position + Vector3.right * 6);
         game.Crash();
         game.Do("press WatchVideo", "wait 0.1");
@@ -133,6 +135,7 @@ public class JobTests
         Assert.Equal(1, Time.timeScale);
         Assert.Equal(GameManager.GameMod.InGame, GameManager.gameMod);
         Assert.Contains("missiles: 0", game.Screen());
+        Assert.DoesNotContain("Exception", game.Log);
         Assert.Contains("PLAN CLIGNOTAGE V1", string.Join(" ", Host.Objects.Select(o => o.name)));
         Assert.Contains("music: [MELO 0.5] [PLANE LOOP 1.0]", game.Do("wait 1", "show"));
 
@@ -143,6 +146,8 @@ public class JobTests
         Assert.Equal(GameManager.GameMod.InGame, GameManager.gameMod);
         game.Do("press NoThanks", "wait 0.1");
         Assert.Equal(GameManager.GameMod.GameOver, GameManager.gameMod);
+        game.Do("wait 5.1");
+        Assert.DoesNotContain(EventsManager.OnChangeSpeed.GetInvocationList(), d => d.Target is Missile m && m == null);
 
         Assert.Contains("[MELO 0.5] [PLANE LOOP 1.0]", game.Do("press Retry", "wait 1", "show"));
         game.Crash();
@@ -324,6 +329,7 @@ public class JobTests
         Assert.Equal(1, game.Saved("backgroundUnlocked1").GetInt32());
         game.Do("press Background1");
         Assert.Equal(1, game.Saved("backgroundActual").GetInt32());
+        Assert.Equal(1, Features.GetBackgroundActual());
         Assert.Equal("Background1", GameSession.Find("BackgroundSelector").transform.parent.name);
 
         game.Do("press Background2", "press Background0");

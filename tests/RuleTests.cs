@@ -51,6 +51,12 @@ public class RuleTests
         Assert.Equal("Plane7 icon", GameSession.Find("UnlockedBannerIcon").GetComponent<Image>().sprite.name);
         game.Do("wait 4");
         Assert.Equal("Plane2 icon", GameSession.Find("UnlockedBannerIcon").GetComponent<Image>().sprite.name);
+        // One unlocked while a banner plays waits for the three still queued.
+        Features.CheckUnlockFeature(4, Features.FeatureType.DaysPlayed);
+        game.Do("wait 14");
+        Assert.Equal("Plane4 icon", GameSession.Find("UnlockedBannerIcon").GetComponent<Image>().sprite.name);
+        game.Do("wait 1");
+        Assert.Equal("Plane9 icon", GameSession.Find("UnlockedBannerIcon").GetComponent<Image>().sprite.name);
     }
 
     [Fact]
@@ -118,6 +124,18 @@ public class RuleTests
     }
 
     [Fact]
+    public void FeverGaugeFillsByTheTimeMissilesAreHeldAtAnyFrameRate()
+    {
+        using var game = new GameSession();
+        game.Do("press Challenges", "press Missile", "wait 0.5");
+        FeverManager.AddMissileZone(1);
+        // Frames of half the time, as on a device at 120 fps: one second held in 120 frames.
+        Time.timeScale = 0.5f;
+        game.Do("wait 2");
+        Assert.InRange(Gauge, 0.31f, 0.33f);
+    }
+
+    [Fact]
     public void ScoreAndFeverUnlocksCountOnlyInTheEndlessMode()
     {
         using var game = new GameSession();
@@ -153,6 +171,18 @@ public class RuleTests
         }
         game.Do("wait 3");
         Assert.Equal("16s", Score);
+    }
+
+    [Fact]
+    public void TimeTrialWinsAtZeroEvenWithMissilesStillAround()
+    {
+        using var game = new GameSession();
+        game.Do("press Challenges", "press TimeTrial", "wait 0.1");
+        // Missiles fired far away are gone from the field but still counted.
+        for (int i = 0; i < 5; i++) GameSession.Missile(0, GameSession.Plane.position + Vector3.right * 40 + Vector3.up * 3 * i);
+        game.Do("wait 14");
+        Assert.Equal("0", Score);
+        Assert.Contains("menu: ShowChallengeSucceded", game.Screen());
     }
 
     [Fact]
