@@ -153,8 +153,8 @@ public class GamePlayManager : MonoBehaviour
         Vector3 spawnPosition = missileSpawnPoints[randomPointSpawn].transform.position;
 
         GameObject g;
-        if(getRotation) g = Instantiate(prefab,spawnPosition,missileSpawnPoints[randomPointSpawn].transform.rotation) as GameObject;
-        else g = Instantiate(prefab,spawnPosition,Quaternion.identity) as GameObject;
+        if(getRotation) g = Instantiate(prefab,spawnPosition,missileSpawnPoints[randomPointSpawn].transform.rotation);
+        else g = Instantiate(prefab,spawnPosition,Quaternion.identity);
 
         g.name = "Missile "+UnityEngine.Random.Range(0,1000);
         listMissiles.Add(g);
@@ -276,7 +276,7 @@ public class GamePlayManager : MonoBehaviour
         for (int i = 0; i < zeppelinToSpawn; i++)
         {
             Vector3 spawnLocation = Player.Instance.transform.position+Player.Instance.transform.up*20;
-            RaycastHit2D hit = Physics2D.CircleCast(spawnLocation,1,Vector2.zero,0,(int)ennemySpawnLayerRaycast);
+            RaycastHit2D hit = Physics2D.CircleCast(spawnLocation,1,Vector2.zero,0,ennemySpawnLayerRaycast);
             int iteration = 0;
             Vector2Int offset = new Vector2Int();
             while(hit.collider != null)
@@ -287,14 +287,14 @@ public class GamePlayManager : MonoBehaviour
                 else offset.y +=1;
                 iteration++;
                 spawnLocation  = Player.Instance.transform.position+Player.Instance.transform.up*20+new Vector3(offset.x,offset.y)*5;
-                hit = Physics2D.CircleCast(spawnLocation,1,Vector2.zero,0,(int)ennemySpawnLayerRaycast);
+                hit = Physics2D.CircleCast(spawnLocation,1,Vector2.zero,0,ennemySpawnLayerRaycast);
             }
 
             int j = Mathf.Clamp(i,0,ennemiesPrefab.Length-1);
             j += UnityEngine.Random.Range(-3,3);
             j = Mathf.Clamp(j,0,ennemiesPrefab.Length-1);
 
-            GameObject ennemy = Instantiate(ennemiesPrefab[j],spawnLocation, Quaternion.Euler(0, 0, (float)UnityEngine.Random.Range(0, 360)));
+            GameObject ennemy = Instantiate(ennemiesPrefab[j],spawnLocation, Quaternion.Euler(0, 0, UnityEngine.Random.Range(0, 360)));
             ennemy.GetComponent<Ennemy>().Init();
         }
 

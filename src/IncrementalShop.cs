@@ -82,7 +82,7 @@ public class IncrementalShop : MonoBehaviour
         DG.Tweening.Sequence tw = DG.Tweening.DOTween.Sequence();
         for (int i = 0; i < nbBullets; i++)
         {
-            tw.AppendCallback(() => { SpawnBullet(); }).AppendInterval(1f / (float)nbBullets);
+            tw.AppendCallback(() => { SpawnBullet(); }).AppendInterval(1f / nbBullets);
         }
         tw.SetLoops(-1);
         return tw;

@@ -57,7 +57,7 @@ public class Player : MonoBehaviour {
         if (feverPartsParent != null)
             Destroy(feverPartsParent);
 
-        feverPartsParent = (GameObject)Instantiate(feverPrefab);
+        feverPartsParent = Instantiate(feverPrefab);
 
         // Set a Child as his Parent
         foreach (Transform child in transform)

@@ -490,7 +490,7 @@ using DG.Tweening.Core;
                 unlockedWith_Condition.text = f.name;
                 unlockedWith_NextLevel.text = Features.GetSpecificScore(f.featureType) + "/" + f.scoreToUnlock;
                 // The float cast avoids integer division, so 30 / 100 gives 0.3, not 0.
-                unlockedWith_NextLevelSlider.value = (float)Features.GetSpecificScore(f.featureType) / (float)f.scoreToUnlock;
+                unlockedWith_NextLevelSlider.value = (float)Features.GetSpecificScore(f.featureType) / f.scoreToUnlock;
                 unlockedWith_Panel.SetActive(true);
                 return;
             }
