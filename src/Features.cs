@@ -124,8 +124,7 @@ public static class Features
     public static void SetVibrations()
     {
         vibrations = !vibrations;
-        var j = vibrations == false ? 0 : 1;
-        PlayerPrefs.SetInt(vibrationPrefs, j);
+        PlayerPrefs.SetInt(vibrationPrefs, vibrations == false ? 0 : 1);
     }
 
     #endregion
@@ -242,9 +241,7 @@ public static class Features
         if (addDays != 0)
             oldDate = oldDate.AddDays(addDays);
 
-        var yesterday = today.Subtract(oldDate).Days;
-
-        return yesterday;
+        return today.Subtract(oldDate).Days;
     }
 
     public static void BuyIncrementalLevel(int _id, int _price)
@@ -253,9 +250,7 @@ public static class Features
             return;
 
         Features.SubCoins(_price);
-        var a = GetIncrementalLevel(_id) + 1;
-
-        PlayerPrefs.SetInt(incrementalLvlPrefs + _id, a);
+        PlayerPrefs.SetInt(incrementalLvlPrefs + _id, GetIncrementalLevel(_id) + 1);
     }
 
     public static int GetIncrementalLevel(int _id)

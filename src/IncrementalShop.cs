@@ -254,7 +254,7 @@ public class IncrementalShop : MonoBehaviour
 
         for (int i = 0; i < nbDrones; i++)
         {
-            var D = Instantiate(dronePrefab, Player.Instance.transform.position, Quaternion.identity);
+            Instantiate(dronePrefab, Player.Instance.transform.position, Quaternion.identity);
         }
     }
     #endregion

@@ -28,9 +28,7 @@ public class SoundManager : MonoBehaviour
     public void Mute ()
     {
         mute = !mute;
-        int _mute = mute ? 1 : 0;
-
-        PlayerPrefs.SetInt("Mute", _mute);
+        PlayerPrefs.SetInt("Mute", mute ? 1 : 0);
 
         muteButton.sprite = mute ? muteButtonUnactive : muteButtonActive;
 
