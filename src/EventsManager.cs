@@ -30,7 +30,7 @@ public static class EventsManager
 
     public static int comboCount = 1;
 
-    public static bool feverUnabled;
+    public static bool feverEnabled;
     public static Action OnFeverMod;
     public static Action OnEndFeverMod;
 
@@ -136,22 +136,22 @@ public static class EventsManager
 
     public static void FeverMod()
     {
-        if (feverUnabled)
+        if (feverEnabled)
             return;
 
         comboCount = 1;
-        feverUnabled = true;
+        feverEnabled = true;
         if (OnFeverMod != null)
             OnFeverMod();
     }
 
     public static void EndFeverMod()
     {
-        if (!feverUnabled)
+        if (!feverEnabled)
             return;
 
         comboCount = 1;
-        feverUnabled = false;
+        feverEnabled = false;
 
         if (OnEndFeverMod != null)
             OnEndFeverMod();

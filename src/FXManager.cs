@@ -105,12 +105,12 @@ public class FXManager : MonoBehaviour
 			return;
 		}
 		GameObject addPoint = Instantiate(feedback_addPoint, position, Quaternion.identity);
-		TextMeshPro addPoint1 = addPoint.transform.GetChild(0).GetComponent<TextMeshPro>();
+		TextMeshPro addPointText = addPoint.transform.GetChild(0).GetComponent<TextMeshPro>();
 		string text = "+" + points.ToString();
 		// The text is set both on the first child and on that child's own first child, so both
 		// show the same string.
 		addPoint.transform.GetChild(0).transform.GetChild(0).GetComponent<TextMeshPro>().text = text;
-		addPoint1.text = text;
+		addPointText.text = text;
 		// Popups scale with the camera field of view: 60 gives 1, 80 gives 2.
 		addPoint.transform.localScale = Vector3.one * (((Camera.main.fieldOfView - 60) / 20) + 1);
 		Destroy(addPoint, 3);
@@ -240,7 +240,7 @@ public class FXManager : MonoBehaviour
 
 		if (GameManager.gameMod == GameManager.GameMod.InGame)
 		{
-			if (EventsManager.feverUnabled					)
+			if (EventsManager.feverEnabled)
 				EventsManager.IncrementCombo();
 
 			if (points != 0)
@@ -266,7 +266,7 @@ public class FXManager : MonoBehaviour
 		}
 
 		// During fever each drop is three coins scattered up to 0.6 units in x and y.
-		if (EventsManager.feverUnabled)
+		if (EventsManager.feverEnabled)
 		{
 			for (int i = 0; i < 3; i++)
 			{

@@ -146,7 +146,7 @@ public class FeverManager : MonoBehaviour
 		float feverLimitActual = feverLimit;
 
 		
-		if (!EventsManager.feverUnabled)
+		if (!EventsManager.feverEnabled)
 		{
 			if (missileInZone > 0)
 			{

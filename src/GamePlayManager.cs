@@ -52,10 +52,10 @@ public class GamePlayManager : MonoBehaviour
         }
     }
 
-    private void OnSetFov(float obj)
+    private void OnSetFov(float fov)
     {
         spawnPointParent.transform.DOKill();
-        spawnPointParent.transform.DOScale(Vector3.one*obj,1);
+        spawnPointParent.transform.DOScale(Vector3.one*fov,1);
     }
 
     void OnFeverMod()
@@ -230,10 +230,10 @@ public class GamePlayManager : MonoBehaviour
         while (true)
         {
             RandomSpawnMissile(20);
-            if(EventsManager.feverUnabled) yield return new WaitForSeconds(0.3f);
+            if(EventsManager.feverEnabled) yield return new WaitForSeconds(0.3f);
             else yield return new WaitForSeconds(1);
-            if(!EventsManager.feverUnabled){
-                while(listMissiles.Count >= Mathf.Clamp(missileSinceLevelStart+3,3,10) && !EventsManager.feverUnabled) yield return new WaitForSeconds(1);
+            if(!EventsManager.feverEnabled){
+                while(listMissiles.Count >= Mathf.Clamp(missileSinceLevelStart+3,3,10) && !EventsManager.feverEnabled) yield return new WaitForSeconds(1);
             }
         }
     }
@@ -257,10 +257,10 @@ public class GamePlayManager : MonoBehaviour
         while (true)
         {
             RandomSpawnMissile(20);
-            if(EventsManager.feverUnabled) yield return new WaitForSeconds(0.3f);
+            if(EventsManager.feverEnabled) yield return new WaitForSeconds(0.3f);
             else yield return new WaitForSeconds(1);
-            if(!EventsManager.feverUnabled){
-                while(listMissiles.Count >= Mathf.Clamp(missileSinceLevelStart+3,3,10) && !EventsManager.feverUnabled) yield return new WaitForSeconds(1);
+            if(!EventsManager.feverEnabled){
+                while(listMissiles.Count >= Mathf.Clamp(missileSinceLevelStart+3,3,10) && !EventsManager.feverEnabled) yield return new WaitForSeconds(1);
             }
         }
     }
@@ -322,10 +322,10 @@ public class GamePlayManager : MonoBehaviour
         while (fevercount < fevercountTarget) 
         {
             RandomSpawnMissile(20);
-            if(EventsManager.feverUnabled) yield return new WaitForSeconds(0.3f);
+            if(EventsManager.feverEnabled) yield return new WaitForSeconds(0.3f);
             else yield return new WaitForSeconds(1);
-            if(!EventsManager.feverUnabled){
-                while(listMissiles.Count >= Mathf.Clamp(missileSinceLevelStart+3,3,10) && !EventsManager.feverUnabled) yield return new WaitForSeconds(1);
+            if(!EventsManager.feverEnabled){
+                while(listMissiles.Count >= Mathf.Clamp(missileSinceLevelStart+3,3,10) && !EventsManager.feverEnabled) yield return new WaitForSeconds(1);
             }
         }
 
@@ -391,7 +391,7 @@ public class GamePlayManager : MonoBehaviour
 
             timeChallenge--;
             UIManager.Instance.SetScore(timeChallenge.ToString()+"s");
-            while(timeChallenge > 0 && listMissiles.Count >= Mathf.Clamp(missileSinceLevelStart+3,3,10) && !EventsManager.feverUnabled)
+            while(timeChallenge > 0 && listMissiles.Count >= Mathf.Clamp(missileSinceLevelStart+3,3,10) && !EventsManager.feverEnabled)
             {
                 yield return new WaitForSeconds(1);
 

@@ -60,7 +60,7 @@ public class Missile : MonoBehaviour
         EventsManager.OnDestroyAllMissiles += OnGameOver;
         StartCoroutine(LifeAndDeath());
 
-        if (EventsManager.feverUnabled)
+        if (EventsManager.feverEnabled)
         {
             OnChangeSpeed(GameManager.playerActualSpeed, GameManager.missileActualSpeed);
         }
@@ -166,8 +166,8 @@ public class Missile : MonoBehaviour
             actual_turnSpeed = Mathf.Lerp(actual_turnSpeed, normal_turnSpeed, Time.deltaTime * changeSpeed);
 
             float dirToTarg = (Mathf.Atan2(pos.y - targetPos.y, pos.x - targetPos.x) * 180) / Mathf.PI ;
-            float osciFone = Mathf.Sin(Time.time * actual_osciFrequency) * actual_OSci;
-            transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(0, 0, dirToTarg + osciFone + 90), Time.deltaTime * (actual_turnSpeed));
+            float osciOffset = Mathf.Sin(Time.time * actual_osciFrequency) * actual_OSci;
+            transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(0, 0, dirToTarg + osciOffset + 90), Time.deltaTime * (actual_turnSpeed));
             #endregion
         }
 
@@ -286,7 +286,7 @@ public class Missile : MonoBehaviour
             {
                 EventsManager.RemoveDefense();
             }
-            else if (EventsManager.feverUnabled)
+            else if (EventsManager.feverEnabled)
             {
                 Destroy(0, true);
             }

@@ -319,7 +319,7 @@ public class Player : MonoBehaviour {
         }
         else if (collision.tag == "Ennemy")
         {
-            if (!EventsManager.feverUnabled)
+            if (!EventsManager.feverEnabled)
             {
                 if (defenseActive)
                 {
@@ -334,7 +334,7 @@ public class Player : MonoBehaviour {
         }
         else if (collision.tag == "Cannon")
         {
-            if (EventsManager.feverUnabled)
+            if (EventsManager.feverEnabled)
             {
                collision.gameObject.GetComponentInChildren<Cannon>().Kill();
                 FeverManager.IncreaseTime(0.5f);

@@ -49,7 +49,7 @@ public class VibrationManager : MonoBehaviour {
 
     public static void Vibrate(float force)
     {
-        if (EventsManager.feverUnabled || !Features.GetVibrations()) return;
+        if (EventsManager.feverEnabled || !Features.GetVibrations()) return;
 
         // Duration is (force + 1) * 5 ms: force 0 gives 5 ms, force 1 gives 10 ms. Convert.ToInt64
         // rounds half to even, so 6.5 becomes 6.
@@ -58,7 +58,7 @@ public class VibrationManager : MonoBehaviour {
 
     public static void StrongVibration()
     {
-        // Unlike Vibrate, this ignores feverUnabled.
+        // Unlike Vibrate, this ignores feverEnabled.
         if (!Features.GetVibrations()) return;
 
         Handheld.Vibrate();

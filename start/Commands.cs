@@ -156,7 +156,7 @@ public static class Commands
         {
             Transform plane = Player.Instance.transform;
             output.WriteLine("plane: " + ((Vector2)plane.position) + " heading " + plane.eulerAngles.z.ToString("0") + "°, fever gauge "
-                + fever.feverBarre.material.GetFloat("_amound").ToString("0.00") + (EventsManager.feverUnabled ? " (FEVER x" + EventsManager.comboCount + ")" : "")
+                + fever.feverBarre.material.GetFloat("_amound").ToString("0.00") + (EventsManager.feverEnabled ? " (FEVER x" + EventsManager.comboCount + ")" : "")
                 + (Player.Instance.defenseActive ? ", shield up" : ""));
         }
         var live = GamePlayManager.Instance.listMissiles.Where(m => m != null && !m.GetComponent<Missile>().dead).ToList();

@@ -106,7 +106,7 @@ public sealed class GameSession : IDisposable
     }
 
     /// <summary>Circles so that chasing missiles stay inside the fever zone until fever starts.</summary>
-    public void StartFever() => Circle(20, () => EventsManager.feverUnabled);
+    public void StartFever() => Circle(20, () => EventsManager.feverEnabled);
 
     /// <summary>Crashes and declines the video, back on the game over screen.</summary>
     public void EndRun()

@@ -71,7 +71,7 @@ public class JobTests
         game.Do("press Play", "wait 1");
         game.StartFever();
 
-        Assert.True(EventsManager.feverUnabled);
+        Assert.True(EventsManager.feverEnabled);
         Assert.True(int.Parse(GameSession.Text<Text>("Score").text) >= 50);
         Assert.Equal(6, Player.Instance.speed);
         string fever = game.Do("wait 1", "show");
@@ -81,8 +81,8 @@ public class JobTests
         Assert.Equal("x" + EventsManager.comboCount, GameSession.Text<TextMeshProUGUI>("Combo").text);
 
         var feverMissiles = GamePlayManager.Instance.listMissiles.ToList();
-        RunUntil(() => !EventsManager.feverUnabled, 8);
-        Assert.False(EventsManager.feverUnabled);
+        RunUntil(() => !EventsManager.feverEnabled, 8);
+        Assert.False(EventsManager.feverEnabled);
         Assert.Equal(4, Player.Instance.speed);
         Material body = Player.Instance.GetComponent<Renderer>().material;
         float low = 1, high = 0;
