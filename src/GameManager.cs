@@ -98,7 +98,7 @@ public class GameManager : MonoBehaviour
 
         Dictionary<string,object> json = new Dictionary<string, object>();
         json.Add("Gameplay",gamePlay.ToString()); 
-        json.Add("Challenge Level",Features.GetChallengeLevel(gamePlay));;
+        json.Add("Challenge Level",Features.GetChallengeLevel(gamePlay));
         VoodooSauce.TrackCustomEvent("Challenges" , json); 
         VoodooSauce.OnGameStarted();
     }
